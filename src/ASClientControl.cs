@@ -329,7 +329,7 @@ namespace ASClient
         /// \return - (string) Тип: out.
 		/// \date	02.03.2007   15:48:50	
         /// 
-        public string JALTATOGetCmsUserId(
+        public string CBRUGetCmsUserId(
             string cmsBase64)
         {
             try
@@ -359,7 +359,7 @@ namespace ASClient
         /// \return - (string[]) Тип: out.
 		/// \date	02.03.2007   15:48:50	
         /// 
-        public string[] JALTATOGetCmsUserIdAndDocList(
+        public string[] CBRUGetCmsUserIdAndDocList(
             string cmsBase64)
         {
             try
@@ -410,7 +410,7 @@ namespace ASClient
             }
         }
 
-        public string JALTATOGetCmsUserIdAndDocListEx(
+        public string CBRUGetCmsUserIdAndDocListEx(
             string cmsBase64)
         {
             try
@@ -469,7 +469,7 @@ namespace ASClient
         /// \return - (string) Тип: out.
 		/// \date	02.03.2007   15:48:50	
         /// 
-        public string[] JALTATOGetCmsUserIdAndTimeList(
+        public string[] CBRUGetCmsUserIdAndTimeList(
             string cmsBase64)
         {
             try
@@ -508,7 +508,7 @@ namespace ASClient
             }
         }
 
-        public string JALTATOGetCmsUserIdAndTimeListEx(
+        public string CBRUGetCmsUserIdAndTimeListEx(
             string cmsBase64)
         {
             try
@@ -556,7 +556,7 @@ namespace ASClient
         /// \return - (string[])Тип: out.
 		/// \date	02.03.2007   15:48:50	
         /// 
-        public string[] JALTATOGetCmsUserIdList(
+        public string[] CBRUGetCmsUserIdList(
             string encodedSignedCmsBase64)
         {
             try
@@ -2408,64 +2408,6 @@ namespace ASClient
             k.DeleteSubKey("CodeBase", false);
             k.Close();
         }
-    }
-
-    [Guid("F8682C01-CFCD-4466-92C0-13084039655C")]
-    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    [ComVisible(true)]
-    public interface IASClient
-    {
-        #region Properties
-
-        [DispId(1)]
-        byte[] Content { get; }
-
-        [DispId(2)]
-        string Description { get; set; }
-
-        [DispId(3)]
-        string DocName { get; set; }
-
-        [DispId(4)]
-        X509Certificate2 EncryptCertificate { get; set; }
-
-        [DispId(5)]
-        string EncryptCertificateSerialNumber { get; set; }
-
-        [DispId(6)]
-        string EncryptCertificateThumbprint { get; set; }
-
-        [DispId(7)]
-        bool EncryptMode { get; set; }
-
-        [DispId(8)]
-        string ErrorMsg { get; }
-
-        [DispId(9)]
-        int FindMode { get; set; }
-
-        [DispId(10)]
-        string FindValue { get; set; }
-
-        [DispId(11)]
-        int IncludeOption { get; set; }
-
-        [DispId(12)]
-        X509Certificate2 SignCertificate { get; set; }
-
-        [DispId(13)]
-        string SignCertificateSerialNumber { get; set; }
-
-        [DispId(14)]
-        string SignCertificateThumbprint { get; set; }
-        
-        [DispId(15)]
-        bool Silent { get; set; }
-
-        [DispId(16)]
-        string Version { get; }
-
-        #endregion
     }
 }
 

@@ -1,0 +1,24 @@
+#!/bin/bash
+# Makes the test certificates in the stand-in's store folder $1: a CA (in Root),
+# a signer and a recipient issued by it (with their keys in My, the recipient also
+# in AddressBook), and a self-signed stranger whose key is nowhere (in AddressBook).
+set -e
+cd "$1"
+mkdir -p CurrentUser/My CurrentUser/AddressBook CurrentUser/Root
+openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/O=ASClient Test/CN=ASClient Test CA" \
+    -keyout ca.key -out ca.crt 2>/dev/null
+openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/C=RU/O=Elsewhere/OU=STRANGER01/CN=stranger" \
+    -keyout stranger.key -out stranger.crt 2>/dev/null
+serial=16
+for name in signer recipient; do
+    serial=$((serial + 1))
+    openssl req -newkey rsa:2048 -nodes -subj "/C=RU/O=ASClient Test/OU=${name^^}01/CN=$name" \
+        -keyout $name.key -out $name.csr 2>/dev/null
+    openssl x509 -req -in $name.csr -CA ca.crt -CAkey ca.key -set_serial $serial -days 3650 \
+        -out $name.crt 2>/dev/null
+    # Mono imports only the legacy PKCS#12 ciphers
+    openssl pkcs12 -export -in $name.crt -inkey $name.key -passout pass: \
+        -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -out CurrentUser/My/$name.pfx
+done
+cp ca.crt CurrentUser/Root/
+cp recipient.crt stranger.crt CurrentUser/AddressBook/

@@ -598,7 +598,7 @@ namespace ASClient
 
             try
             {
-                byte[] rawEncodedEnvelopedCms = System.Text.Encoding.UTF8.GetBytes(
+                byte[] rawEncodedEnvelopedCms = Convert.FromBase64String(
                                                                 encodedEnvelopedCmsBase64);
                 if (_VerifyMsg(_DecryptMsg(rawEncodedEnvelopedCms)))
                 {

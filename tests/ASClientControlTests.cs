@@ -148,6 +148,21 @@ namespace ASClient.Tests
         }
 
         [Fact]
+        public void DeverifyCmsDecryptsWhatEnsignMessageMadeAndVerifiesIt()
+        {
+            ASClientControl control = _store.Configured();
+            string ensigned = control.EnsignMessage(Letter, _store.Signer.SerialNumber, _store.Recipient.Thumbprint, 1251);
+            Assert.True(control.DeverifyCms(ensigned), control.ErrorMsg);
+            Assert.Equal(TestStore.Text("TEXT_OK_DEVERIFY"), Status(control));
+
+            string forStranger = control.EnsignMessage(Letter, _store.Signer.SerialNumber, _store.Stranger.Thumbprint, 1251);
+            Assert.NotEqual("", forStranger);
+            Assert.False(control.DeverifyCms(forStranger));
+            Assert.NotEqual("", control.ErrorMsg);
+            Assert.Equal(TestStore.Text("TEXT_ERROR_DEVERIFY"), Status(control));
+        }
+
+        [Fact]
         public void GetCmsContentReadsTheSignedContent()
         {
             ASClientControl control = _store.Configured();

@@ -5,7 +5,8 @@
 set -e
 cd "$1"
 mkdir -p CurrentUser/My CurrentUser/AddressBook CurrentUser/Root
-openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/O=ASClient Test/CN=ASClient Test CA" \
+# a name of its own, so that no CA of an earlier run that is still trusted is taken for it
+openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/O=ASClient Test/CN=ASClient Test CA $(openssl rand -hex 4)" \
     -keyout ca.key -out ca.crt 2>/dev/null
 openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/C=RU/O=Elsewhere/OU=STRANGER01/CN=stranger" \
     -keyout stranger.key -out stranger.crt 2>/dev/null

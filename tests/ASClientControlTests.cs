@@ -116,8 +116,7 @@ namespace ASClient.Tests
             Assert.Equal(TestStore.Text("TEXT_OK_VERIFY"), Status(control));
 
             byte[] raw = Convert.FromBase64String(signed);
-            int at = IndexOf(raw, Encoding.ASCII.GetBytes("100"));
-            raw[at] = (byte)'9';
+            raw[IndexOf(raw, Encoding.ASCII.GetBytes("pay 100 roubles")) + 4] = (byte)'9';
             Assert.False(control.VerifyCms(Convert.ToBase64String(raw)));
             Assert.StartsWith(TestStore.Text("ERR_MSG_VERIFY").Replace("{0}", ""), control.ErrorMsg);
             Assert.False(control.VerifyCms("not base64!"));

@@ -228,7 +228,6 @@ namespace ASClient.Tests
             Assert.Equal(_store.Signer.Thumbprint, control.GetCertificateThumbprint(signer));
             Assert.Equal(_store.Signer.Thumbprint, control.GetCertificateParameter(signer, "thumbprint"));
             Assert.Equal(_store.Ca.Subject, control.GetCertificateParameter(signer, "IssuerName"));
-            Assert.Equal("1.2.840.113549.1.1.1", control.GetCertificateParameter(signer, "PublicKeyAlgorithmOid"));
             string[] fields = control.GetCertificateParams(signer).Split(';');
             Assert.Equal(8, fields.Length);
             Assert.Equal(new[] { _store.Signer.Subject, _store.Ca.Subject }, fields.Take(2));

@@ -17,7 +17,7 @@ namespace ASClient.Tests
     // the CA trusted as `cert-sync --user ca.crt` trusts it, and the control's settings.
     public class TestStore : IDisposable
     {
-        public const string SettingsKey = @"Software\ASClient";
+        private const string SettingsKey = @"Software\ASClient";
         private static readonly ResourceManager _texts = new ResourceManager("ASClient.RASClient", typeof(ASClientControl).Assembly);
         private readonly string _folder;
 

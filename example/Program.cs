@@ -7,7 +7,8 @@ namespace ASClientExample
     using ASClient;
 
     // Does the host page's part: shows the control in a window and, given a method name
-    // and its arguments, calls that method of the control by name as a page's script does.
+    // and its arguments, calls that method of the control by name as a page's script does;
+    // several calls, separated by "+", are made in turn on the same control.
     internal static class Program
     {
         [STAThread]
@@ -25,6 +26,27 @@ namespace ASClientExample
                 return 0;
             }
 
+            for (int start = 0; start < args.Length; )
+            {
+                int end = Array.IndexOf(args, "+", start);
+                if (end < 0)
+                {
+                    end = args.Length;
+                }
+                int code = Call(control, args.Skip(start).Take(end - start).ToArray());
+                if (code != 0)
+                {
+                    return code;
+                }
+                start = end + 1;
+            }
+            return 0;
+        }
+
+        // Makes one call, a method name and its arguments, on the control: 0 when made,
+        // 2 when no method fits, 1 when it throws.
+        private static int Call(ASClientControl control, string[] args)
+        {
             string[] arguments = args.Skip(1).ToArray();
             MethodInfo method = null;
             object[] values = null;

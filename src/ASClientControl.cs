@@ -2316,7 +2316,7 @@ namespace ASClient
             try
             {
                 signedCms.Decode(rawEncodedSignedCms);
-                signedCms.CheckSignature(true);
+                signedCms.CheckSignature(false);
             }
             catch (Exception ex)
             {
@@ -2337,7 +2337,7 @@ namespace ASClient
 
             try
             {
-                signedCms.CheckSignature(true);
+                signedCms.CheckSignature(false);
             }
             catch (Exception ex)
             {

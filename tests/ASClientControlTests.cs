@@ -119,6 +119,9 @@ namespace ASClient.Tests
             raw[IndexOf(raw, Encoding.ASCII.GetBytes("pay 100 roubles")) + 4] = (byte)'9';
             Assert.False(control.VerifyCms(Convert.ToBase64String(raw)));
             Assert.StartsWith(TestStore.Text("ERR_MSG_VERIFY").Replace("{0}", ""), control.ErrorMsg);
+            SignedCms selfMade = new SignedCms(new ContentInfo(Encoding.ASCII.GetBytes("pay 100 roubles")));
+            selfMade.ComputeSignature(new CmsSigner(_store.Stranger));
+            Assert.False(control.VerifyCms(Convert.ToBase64String(selfMade.Encode())));
             Assert.False(control.VerifyCms("not base64!"));
             Assert.Equal(TestStore.Text("TEXT_ERROR_VERIFY"), Status(control));
         }
@@ -270,9 +273,8 @@ namespace ASClient.Tests
             Assert.True(control.IsEncryptCertTrust(flag, X509RevocationMode.NoCheck, none, 0));
             Assert.Equal(TestStore.Text("TEXT_CERT_TRUSTED"), Status(control));
 
-            // The short forms ask for revocation online, and the test CA publishes no list.
-            Assert.False(control.IsSignCertTrust());
-            Assert.Equal("RevocationStatusUnknown", control.ErrorMsg);
+            // The short forms ask for revocation online: Mono finds the test CA's list in its store.
+            Assert.True(control.IsSignCertTrust(), control.ErrorMsg);
             Assert.True(control.IsCertificateTrust(_store.Stranger, flag, X509RevocationMode.NoCheck, X509VerificationFlags.AllowUnknownCertificateAuthority, 0));
             Assert.False(control.IsCertificateTrust(_store.Stranger, flag, X509RevocationMode.NoCheck, none, 0));
             Assert.Equal(TestStore.Text("TEXT_CERT_NONTRUSTED"), Status(control));

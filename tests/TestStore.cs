@@ -14,12 +14,14 @@ namespace ASClient.Tests
     }
 
     // The certificates of make-certs.sh in a store folder of the Styx.Crypto stand-in,
-    // the CA trusted as `cert-sync --user ca.crt` trusts it, and the control's settings.
+    // the CA trusted as `cert-sync --user ca.crt` trusts it, its revocation list where
+    // `certmgr -add -crl Trust ca.crl` puts it, and the control's settings.
     public class TestStore : IDisposable
     {
         private const string SettingsKey = @"Software\ASClient";
         private static readonly ResourceManager _texts = new ResourceManager("ASClient.RASClient", typeof(ASClientControl).Assembly);
         private readonly string _folder;
+        private readonly string _crl;
 
         public TestStore()
         {
@@ -32,8 +34,10 @@ namespace ASClient.Tests
             Ca = Load("ca");
             Signer = Load("signer");
             Recipient = Load("recipient");
-            Stranger = Load("stranger");
+            Stranger = new X509Certificate2(Path.Combine(_folder, "stranger.pfx"), "");
             Trust(store => store.Add(Ca));
+            _crl = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "certs", "Trust", Ca.Thumbprint + ".crl");
+            File.Copy(Path.Combine(_folder, "ca.crl"), _crl);
         }
 
         public X509Certificate2 Ca { get; }
@@ -82,6 +86,7 @@ namespace ASClient.Tests
         {
             Settings();
             Trust(store => store.Remove(Ca));
+            File.Delete(_crl);
             Directory.Delete(_folder, true);
         }
 

@@ -1947,7 +1947,7 @@ namespace ASClient
             encCms.Decode(rawEncodedEnvelopedCms);
             _recColl = encCms.RecipientInfos;
             encCms.Decrypt(encCms.RecipientInfos[0]);
-            return encCms.Encode();
+            return encCms.ContentInfo.Content;
         }
 
         //**********************************************************************

@@ -98,6 +98,11 @@ namespace Styx.Crypto.Pkcs
             _cms = new System.Security.Cryptography.Pkcs.EnvelopedCms(contentInfo);
         }
 
+        public ContentInfo ContentInfo
+        {
+            get { return _cms.ContentInfo; }
+        }
+
         public RecipientInfoCollection RecipientInfos
         {
             get { return _cms.RecipientInfos; }

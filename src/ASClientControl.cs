@@ -1286,7 +1286,7 @@ namespace ASClient
 
                 int fieldLength = Field.Length;
                 int fieldPos = subject.IndexOf(Field);
-                string fval = subject.Substring(fieldPos + fieldLength, subject.IndexOf(',', fieldPos) - fieldPos - fieldLength);
+                string fval = subject.Substring(fieldPos + fieldLength, (subject + ",").IndexOf(',', fieldPos) - fieldPos - fieldLength);
                 if (!fval.Contains(Value))
                 {
                     tbId.Text = RASClient.TEXT_CERTFIELD_NOCONTAIN;
@@ -2232,7 +2232,7 @@ namespace ASClient
             try
             {
                 int fieldPos = certSubject.IndexOf(RASClient.CERTFIELD_ORGUNIT);
-                int fieldPos2 = certSubject.IndexOf(',', fieldPos);
+                int fieldPos2 = (certSubject + ",").IndexOf(',', fieldPos);
                 friendlyName = certSubject.Substring(fieldPos + 3, fieldPos2 - fieldPos - 3);
             }
             catch { }

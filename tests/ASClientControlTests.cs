@@ -236,6 +236,7 @@ namespace ASClient.Tests
             Assert.Equal(new[] { _store.Signer.Subject, _store.Ca.Subject }, fields.Take(2));
             Assert.Equal(_store.Signer.SerialNumber, fields[4]);
             Assert.True(control.IsCertificateFieldContain(signer, "OU=", "SIGNER"));
+            Assert.True(control.IsCertificateFieldContain(signer, "C=", "RU"));
             Assert.False(control.IsCertificateFieldContain(signer, "OU=", "RECIPIENT"));
             Assert.Equal(TestStore.Text("TEXT_CERTFIELD_NOCONTAIN"), Status(control));
 

@@ -1994,13 +1994,13 @@ namespace ASClient
                 coll = store.Certificates.Find(X509FindType.FindBySerialNumber, _findValue, false);
                 break;
             case (int)FindType.FindByTimeValid:
-                coll = store.Certificates.Find(X509FindType.FindByTimeValid, _findValue, false);
+                coll = store.Certificates.Find(X509FindType.FindByTimeValid, Convert.ToDateTime(_findValue), false);
                 break;
             case (int)FindType.FindByTimeNotYetValid:
-                coll = store.Certificates.Find(X509FindType.FindByTimeNotYetValid, _findValue, false);
+                coll = store.Certificates.Find(X509FindType.FindByTimeNotYetValid, Convert.ToDateTime(_findValue), false);
                 break;
             case (int)FindType.FindByTimeExpired:
-                coll = store.Certificates.Find(X509FindType.FindByTimeExpired, _findValue, false);
+                coll = store.Certificates.Find(X509FindType.FindByTimeExpired, Convert.ToDateTime(_findValue), false);
                 break;
             case (int)FindType.FindByTemplateName:
                 coll = store.Certificates.Find(X509FindType.FindByTemplateName, _findValue, false);

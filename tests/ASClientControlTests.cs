@@ -256,6 +256,7 @@ namespace ASClient.Tests
             Assert.Equal(TestStore.Base64(_store.Recipient), control.FindEncryptCertificate("recipient", 1));
             Assert.Equal(TestStore.Base64(_store.Ca), control.FindRootCertificate(_store.Ca.Subject, 2));
             Assert.Equal(TestStore.Base64(_store.Recipient), control.FindSignerCertificate(_store.Recipient.SerialNumber, 5));
+            Assert.Equal(TestStore.Base64(_store.Ca), control.FindRootCertificate(DateTime.Now.ToString(), 6));
             Assert.Equal(TestStore.Text("TEXT_OK_FINDCERT"), Status(control));
 
             Assert.Equal("", control.FindSignerCertificate("stranger", 1));

@@ -913,8 +913,8 @@ namespace ASClient
 
                 if ("SUBJECTNAME" == param) retStr = certificate.SubjectName.Name;
                 else if ("ISSUERNAME" == param) retStr = certificate.IssuerName.Name;
-                else if ("NOTBEFORE" == param) retStr = certificate.NotBefore.ToString("dd/MM/yyyy hh:mm:ss zzz");
-                else if ("NOTAFTER" == param) retStr = certificate.NotAfter.ToString("dd/MM/yyyy hh:mm:ss zzz");
+                else if ("NOTBEFORE" == param) retStr = certificate.NotBefore.ToString("dd/MM/yyyy HH:mm:ss zzz");
+                else if ("NOTAFTER" == param) retStr = certificate.NotAfter.ToString("dd/MM/yyyy HH:mm:ss zzz");
                 else if ("SERIALNUMBER" == param) retStr = certificate.SerialNumber;
                 else if ("SIGNATUREALGORITHM" == param) retStr = certificate.SignatureAlgorithm.FriendlyName;
                 else if ("SIGNATUREALGORITHMOID" == param) retStr = certificate.SignatureAlgorithm.Value;

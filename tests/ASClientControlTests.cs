@@ -16,6 +16,9 @@ namespace ASClient.Tests
     public class ASClientControlTests
     {
         private const string Letter = "Привет, мир";
+        // self-signed, valid from 2020-01-01 15:00 to 2040-01-01 03:00 UTC: twelve hours apart,
+        // so that in any time zone one of the two is an hour that a 12-hour clock shows wrong
+        private const string Afternoon = "MIIBFTCBu6ADAgECAgEBMAoGCCqGSM49BAMCMBQxEjAQBgNVBAMMCWFmdGVybm9vbjAeFw0yMDAxMDExNTAwMDBaFw00MDAxMDEwMzAwMDBaMBQxEjAQBgNVBAMMCWFmdGVybm9vbjBZMBMGByqGSM49AgEGCCqGSM49AwEHA0IABMc1lwXX03hwkA3c6oGLL9L3RWXJ1Cd9oH3X5Z/LOEm2RzkGrJ9kaVPtkjKqI1lnWP/Ro0MHFKjPi66dVS1n9cMwCgYIKoZIzj0EAwIDSQAwRgIhAPyegxOLPaR1pLI9npC/uqWGy9foDGU5rnJUlmnGvPDYAiEA0DbYCNjum/iEz7rqewDdrmXmQimkkXKuRry1EGdVYeI=";
         private static readonly Encoding _cp1251 = Encoding.GetEncoding(1251);
         private readonly TestStore _store;
 
@@ -235,6 +238,9 @@ namespace ASClient.Tests
             Assert.Equal(8, fields.Length);
             Assert.Equal(new[] { _store.Signer.Subject, _store.Ca.Subject }, fields.Take(2));
             Assert.Equal(_store.Signer.SerialNumber, fields[4]);
+            X509Certificate2 afternoon = new X509Certificate2(Convert.FromBase64String(Afternoon));
+            Assert.Equal(afternoon.NotBefore.ToString("dd/MM/yyyy HH:mm:ss zzz"), control.GetCertificateParameter(Afternoon, "NotBefore"));
+            Assert.Equal(afternoon.NotAfter.ToString("dd/MM/yyyy HH:mm:ss zzz"), control.GetCertificateParameter(Afternoon, "NotAfter"));
             Assert.True(control.IsCertificateFieldContain(signer, "OU=", "SIGNER"));
             Assert.True(control.IsCertificateFieldContain(signer, "C=", "RU"));
             Assert.False(control.IsCertificateFieldContain(signer, "OU=", "RECIPIENT"));

@@ -1188,6 +1188,7 @@ namespace ASClient
             _errorMsg = "";
             _signCert = null;
             _cryptCert = null;
+            _bInit = false;
             try
             {
                 key = Registry.CurrentUser.OpenSubKey(RASClient.ASCLIENT_REGKEY);
@@ -1213,6 +1214,10 @@ namespace ASClient
                 _errorMsg = "112 Сбой чтения конфигурации (элемент ActiveX не настроен). " + ex1.Message;
                 tbId.Text = RASClient.TEXT_ERROR_INIT;
                 return RESULT_ERROR_INIT;
+            }
+            finally
+            {
+                if (key != null) key.Close();
             }
 
             if (_signCertThumbprint != null) _signCert = _GetSignCertByThumbprint(_signCertThumbprint);

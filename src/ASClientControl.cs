@@ -378,6 +378,7 @@ namespace ASClient
                 for (int i = 0; i < _senderColl.Count; i++)
                 {
                     userId = _GetUserID(_senderColl[i].Certificate);
+                    sigTime = docName = docDesc = "";
                     for (int j = 0; j < _senderColl[i].SignedAttributes.Count; j++)
                     {
                         if (_signedcms.SignerInfos[i].SignedAttributes[j].Values[0] is Pkcs9SigningTime)
@@ -429,6 +430,7 @@ namespace ASClient
                 for (int i = 0; i < _senderColl.Count; i++)
                 {
                     userId = _GetUserID(_senderColl[i].Certificate);
+                    sigTime = docName = docDesc = "";
                     for (int j = 0; j < _senderColl[i].SignedAttributes.Count; j++)
                     {
                         if (_signedcms.SignerInfos[i].SignedAttributes[j].Values[0] is Pkcs9SigningTime)
@@ -486,6 +488,7 @@ namespace ASClient
                 for (int i = 0; i < _senderColl.Count; i++)
                 {
                     userId = _GetUserID(_senderColl[i].Certificate);
+                    sigTime = "";
                     for (int j = 0; j < _senderColl[i].SignedAttributes.Count; j++)
                     {
                         if (_signedcms.SignerInfos[i].SignedAttributes[j].Values[0] is Pkcs9SigningTime)
@@ -525,6 +528,7 @@ namespace ASClient
                 for (int i = 0; i < _senderColl.Count; i++)
                 {
                     userId = _GetUserID(_senderColl[i].Certificate);
+                    sigTime = "";
                     for (int j = 0; j < _senderColl[i].SignedAttributes.Count; j++)
                     {
                         if (_signedcms.SignerInfos[i].SignedAttributes[j].Values[0] is Pkcs9SigningTime)

@@ -2414,7 +2414,8 @@ namespace ASClient
             RegistryKey k = Registry.ClassesRoot.OpenSubKey(sb.ToString(), true);
             k.DeleteSubKey("Control", false);
             RegistryKey ip32 = k.OpenSubKey("InprocServer32", true);
-            k.DeleteSubKey("CodeBase", false);
+            ip32.DeleteValue("CodeBase", false);
+            ip32.Close();
             k.Close();
         }
     }

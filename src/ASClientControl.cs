@@ -834,9 +834,8 @@ namespace ASClient
             _findMode = findType;
             try
             {
-                string ret = _FindCertificateInStore(
+                return _FindCertificateInStore(
                     new X509Store(StoreName.AddressBook, StoreLocation.CurrentUser));
-                return ret;
             }
 
             catch (Exception ex)
@@ -860,9 +859,8 @@ namespace ASClient
             _findMode = findType;
             try
             {
-                string ret = _FindCertificateInStore(
+                return _FindCertificateInStore(
                     new X509Store(StoreName.Root, StoreLocation.CurrentUser));
-                return ret;
             }
 
             catch (Exception ex)
@@ -886,9 +884,8 @@ namespace ASClient
             _findMode = findType;
             try
             {
-				string ret = _FindCertificateInStore(
+				return _FindCertificateInStore(
                          new X509Store(StoreName.My, StoreLocation.CurrentUser));
-                return ret;
             }
 
             catch (Exception ex)
@@ -981,8 +978,7 @@ namespace ASClient
                 byte[] rawCert = System.Convert.FromBase64String(certBase64);
                 X509Certificate2 cert = new X509Certificate2(rawCert);
                 tbId.Text = RASClient.TEXT_CERT_NUMBER;
-                string strNumber = cert.SerialNumber;
-                return strNumber;
+                return cert.SerialNumber;
             }
 
             catch (Exception ex)
@@ -1000,8 +996,7 @@ namespace ASClient
                 byte[] rawCert = System.Convert.FromBase64String(certBase64);
                 X509Certificate2 cert = new X509Certificate2(rawCert);
                 tbId.Text = RASClient.TEXT_CERT_NUMBER;
-                string strNumber = cert.Thumbprint;
-                return strNumber;
+                return cert.Thumbprint;
             }
 
             catch (Exception ex)
@@ -2062,8 +2057,7 @@ namespace ASClient
             {
                 SignedCms signedCms = new SignedCms();
                 signedCms.Decode(cms);
-                X509Certificate2Collection Certificates = signedCms.Certificates;
-                return Certificates;
+                return signedCms.Certificates;
             }
             catch (Exception ex)
             {
